@@ -1,0 +1,6 @@
+namespace WpfApplication1 {
+    using System.Windows;
+
+    public partial class App : Application {
+    }
+}
