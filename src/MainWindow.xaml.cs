@@ -58,6 +58,7 @@ namespace WpfApplication1 {
                         {
                             dtable.IsManipulationEnabled = false;
                             dtable.IsReadOnly = true;
+                            dtable.ShowRowNumber = true;
                             dtable.Columns.Clear();
                             dtable.RowHeight = Double.NaN;
                             dtable.ItemsSource = dt.DefaultView;
