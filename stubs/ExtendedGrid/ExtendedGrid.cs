@@ -5,22 +5,14 @@ namespace ExtendedGrid.ExtendedGridControl {
     using System.Windows.Controls;
 
     public class ExtendedDataGrid : DataGrid {
-        private bool showRowNumber;
-
-        // While true, each row's header shows that row's number, counted from 1.
-        public bool ShowRowNumber {
-            get { return showRowNumber; }
-            set {
-                showRowNumber = value;
-                Items.Refresh();
-            }
-        }
+        // While true, each row that loads shows its number, counted from 1, in its header.
+        public bool ShowRowNumber { get; set; }
 
         public new event EventHandler<ExtendedGrid.Microsoft.Windows.Controls.DataGridAutoGeneratingColumnEventArgs> AutoGeneratingColumn;
 
         protected override void OnLoadingRow(DataGridRowEventArgs e) {
             base.OnLoadingRow(e);
-            e.Row.Header = showRowNumber ? (object)(e.Row.GetIndex() + 1) : null;
+            e.Row.Header = ShowRowNumber ? (object)(e.Row.GetIndex() + 1) : null;
         }
 
         protected override void OnAutoGeneratingColumn(System.Windows.Controls.DataGridAutoGeneratingColumnEventArgs e) {
