@@ -68,6 +68,7 @@ namespace WpfApplication1 {
             }
             catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, Title, MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
