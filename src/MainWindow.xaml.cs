@@ -117,9 +117,9 @@ namespace WpfApplication1 {
             DataRowView rowView = item as DataRowView;
             if (rowView != null)
             {                
-                // The image template is chosen only when the table has a column named exactly
-                // "photo". Returning null leaves the cell with its default template.
-                if (rowView.DataView.Table.Columns.Contains("photo"))
+                // The image template is chosen only when the table has a picture column.
+                // Returning null leaves the cell with its default template.
+                if (Base64ImageConverter.PhotoColumn(rowView.DataView.Table) != null)
                 {
                     MainWindow parent = GetMainWindow(container);
                     return (DataTemplate)parent.FindResource("DataImage");
@@ -131,6 +131,15 @@ namespace WpfApplication1 {
     
     internal class Base64ImageConverter : IValueConverter
     {
+        // The column that pictures are read from: "photo" when the table has one, else the first
+        // column whose name contains "photo" or "image", as dtable_AutoGeneratingColumn matches.
+        internal static string PhotoColumn(DataTable table)
+        {
+            if (table.Columns.Contains("photo"))
+                return "photo";
+            return table.Columns.Cast<DataColumn>().Select(col => col.ColumnName).FirstOrDefault(name => name.ToLower().Contains("photo") || name.ToLower().Contains("image"));
+        }
+
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             BitmapImage b = new BitmapImage();
@@ -141,14 +150,15 @@ namespace WpfApplication1 {
                 DataRowView s = value as DataRowView;
                 if (s != null)
                 {
-                    if (s.DataView.Table.Columns.Contains("photo"))
+                    string photo = PhotoColumn(s.DataView.Table);
+                    if (photo != null)
                     {
-                        Type li = s["photo"].GetType();
+                        Type li = s[photo].GetType();
                         // A null cell from ReadXml is DBNull, which gets the placeholder instead
                         // of a decode attempt.
                         if (li.ToString() != "System.DBNull")
                         {
-                            string base64 = (string)s["photo"];
+                            string base64 = (string)s[photo];
                             b = new BitmapImage();
                             b.BeginInit();
                             b.StreamSource = new MemoryStream(System.Convert.FromBase64String(base64));
