@@ -154,9 +154,9 @@ namespace WpfApplication1 {
                     if (photo != null)
                     {
                         Type li = s[photo].GetType();
-                        // A null cell from ReadXml is DBNull, which gets the placeholder instead
-                        // of a decode attempt.
-                        if (li.ToString() != "System.DBNull")
+                        // A null cell from ReadXml is DBNull, and an empty element is "": both get
+                        // the placeholder instead of a decode attempt.
+                        if (li.ToString() != "System.DBNull" && (string)s[photo] != "")
                         {
                             string base64 = (string)s[photo];
                             b = new BitmapImage();
