@@ -36,10 +36,9 @@ namespace WpfApplication1 {
                     {
                         DataSet ds = new DataSet();
                         ds.ReadXml(reader);
-                        DataTable dt = new DataTable();
                         // Only the first table that ReadXml infers is shown. Any nested or sibling
                         // tables are ignored.
-                        dt = ds.Tables[0];
+                        DataTable dt = ds.Tables[0];
                         if (!dtable.Dispatcher.CheckAccess())
                         {
                             dtable.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background, (Action)(() =>
