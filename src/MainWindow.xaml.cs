@@ -152,13 +152,11 @@ namespace WpfApplication1 {
                     string photo = PhotoColumn(s.DataView.Table);
                     if (photo != null)
                     {
-                        Type li = s[photo].GetType();
                         // A null cell from ReadXml is DBNull, and an empty element is "": both get
                         // the placeholder instead of a decode attempt.
-                        if (li.ToString() != "System.DBNull" && (string)s[photo] != "")
+                        if (s[photo] != DBNull.Value && (string)s[photo] != "")
                         {
                             string base64 = (string)s[photo];
-                            b = new BitmapImage();
                             b.BeginInit();
                             b.StreamSource = new MemoryStream(System.Convert.FromBase64String(base64));
                             b.EndInit();
@@ -181,7 +179,6 @@ namespace WpfApplication1 {
                 {
                     return null;
                 }
-                b = new BitmapImage();
                 b.BeginInit();
                 b.StreamSource = new MemoryStream(System.Convert.FromBase64String(base64));
                 b.EndInit();
