@@ -78,7 +78,6 @@ namespace WpfApplication1 {
             if (e.PropertyName.ToLower().Contains("photo") || e.PropertyName.ToLower().Contains("image"))
             {
                 ExtendedGrid.Microsoft.Windows.Controls.DataGridTemplateColumn c = new ExtendedGrid.Microsoft.Windows.Controls.DataGridTemplateColumn() { Header = e.PropertyName, CanUserReorder = false, Width = 70, CanUserSort = false };
-                c.Header = e.PropertyName;
                 // These setters run after the initializer, so the column ends up reorderable even
                 // though the initializer says false.
                 c.CanUserReorder = true;
