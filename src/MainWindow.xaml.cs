@@ -145,17 +145,17 @@ namespace WpfApplication1 {
             // cell value.
             if (value is DataRowView)
             {
-                DataRowView s = value as DataRowView;
-                if (s != null)
+                DataRowView rowView = value as DataRowView;
+                if (rowView != null)
                 {
-                    string photo = PhotoColumn(s.DataView.Table);
+                    string photo = PhotoColumn(rowView.DataView.Table);
                     if (photo != null)
                     {
                         // A null cell from ReadXml is DBNull, and an empty element is "": both get
                         // the placeholder instead of a decode attempt.
-                        if (s[photo] != DBNull.Value && (string)s[photo] != "")
+                        if (rowView[photo] != DBNull.Value && (string)rowView[photo] != "")
                         {
-                            string base64 = (string)s[photo];
+                            string base64 = (string)rowView[photo];
                             b.BeginInit();
                             b.StreamSource = new MemoryStream(System.Convert.FromBase64String(base64));
                             b.EndInit();
