@@ -26,8 +26,8 @@ namespace WpfApplication1 {
             xmlDoc.Load("sample.xml");
             // sample.xml must have a root element named rawdata. Without it this returns null and
             // OuterXml throws before the try block is reached.
-            XmlNode descrNode = xmlDoc.SelectSingleNode("rawdata");
-            string resultstr = descrNode.OuterXml;
+            XmlNode rawdataNode = xmlDoc.SelectSingleNode("rawdata");
+            string resultstr = rawdataNode.OuterXml;
             try
             {
                 using (StringReader sr = new StringReader(resultstr))
